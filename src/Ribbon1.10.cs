@@ -1,0 +1,336 @@
+using Microsoft.Office.Tools.Ribbon;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Windows.Forms;
+using ExcelAddInIkkatsu.Properties;
+using AngleSharp;
+using AngleSharp.Html.Parser;
+using AngleSharp.Dom;
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.Excel;
+using System.Diagnostics;
+using ExcelAddInNorsatix;
+
+
+namespace ExcelAddInIkkatsu
+{
+    public partial class Ribbon1
+    {
+
+        /// <summary>
+        /// Ribbon handler: looks up the selected tracking numbers in batches of ten and writes the
+        /// date, status and branch for each number into the fourth cell of its row. Because it is
+        /// async void, an error that reaches it is caught only by the catch block below.
+        /// </summary>
+        private async void ShipSearch_Click(object sender, RibbonControlEventArgs e)
+        {
+            try
+            {
+                Worksheet activeSheet = Globals.ThisAddIn.Application.ActiveSheet;
+                Microsoft.Office.Interop.Excel.Range controlRange = Globals.ThisAddIn.Application.Selection;
+
+
+
+                var maxrow = activeSheet.UsedRange.Rows.Count;
+                var startrow = activeSheet.UsedRange.Row - 1;
+                var firstaddress = controlRange.Address;
+                // If the selection's address equals its whole-column address, the user selected
+                // entire columns, so the lookup range is cut down to the used rows.
+                var nextaddress = controlRange.EntireColumn.Address; //列まるごと判定用
+
+                if (firstaddress == nextaddress)
+                {
+                    if (controlRange.Areas.Count > 1)
+                    {
+                        List<string> areaAddresses = new List<string>();
+                        foreach (Range area in controlRange.Areas)
+                        {
+                            // Each area keeps its own top row and is resized to the used range's
+                            // last row. For example, if the used range starts at row 3 with 10
+                            // rows, each area becomes 12 rows.
+                            areaAddresses.Add(area.Resize[maxrow + startrow].Address);
+                        }
+                        string combinedAddress = string.Join(",", areaAddresses);
+                        controlRange = activeSheet.Range[combinedAddress];
+                    }
+                    else
+                    {
+                        controlRange = controlRange.Resize[maxrow + startrow];
+                    }
+                }
+
+
+                // This query is lazy. The Take(15) calls below and the ToList call later decide
+                // how many rows are actually read.
+                var SelShipNoList = controlRange.Rows.Cast<Microsoft.Office.Interop.Excel.Range>()
+                    .Where((Microsoft.Office.Interop.Excel.Range y) => (y.Value2 != null))
+                    .Select((y) => new { No = y.Value2 });
+
+                //無料版の制限チェック
+                if (this.c.CheckLicense() == "無料版上限")
+                {
+                    // A "limit reached" result stops the run before any cells are read or any
+                    // lookups are sent.
+                    DialogResult res = MessageBox.Show("1日、15件の追跡上限に達しました。" + "\r\n" + "\r\n" + "※件数無制限のPRO版ライセンスを入手しますか？", "確認", MessageBoxButtons.YesNo);
+                    if (res == DialogResult.Yes)
+                    {
+                        Process.Start("https://license-shop.example/pro/?ref=limit15");
+                    }
+                    return;
+                }
+                else if (this.c.CheckLicense() == "無料版上限期限切れ")
+                {
+                    DialogResult res = MessageBox.Show("1日、15件の追跡上限に達しました。" + "\r\n" + "\r\n" + "（ライセンスキーの有効期限が終了しました。）" + "\r\n" + "\r\n" + "件数無制限のPRO版ライセンスを入手しますか？", "確認", MessageBoxButtons.YesNo);
+                    if (res == DialogResult.Yes)
+                    {
+                        Process.Start("https://license-shop.example/pro/?ref=limit15");
+                    }
+                    return;
+                }
+                else if (this.c.CheckLicense() == "無料版")
+                {
+                    // On the free tiers, Take(15) runs before the empty cells are removed, so
+                    // fewer than fifteen lookups can remain.
+                    SelShipNoList = SelShipNoList.Take(15);
+                    MessageBox.Show("無料版としてチェックします。" + "\r\n" + "\r\n" + "※チェック上限：1日15件", "確認", MessageBoxButtons.OK);
+                }
+                else if (this.c.CheckLicense() == "無料版期限切れ")
+                {
+                    SelShipNoList = SelShipNoList.Take(15);
+                    MessageBox.Show("無料版としてチェックします。" + "\r\n" + "\r\n" + "（ライセンスキーの有効期限が終了しました。）" + "\r\n" + "\r\n" + "※チェック上限：1日15件", "確認", MessageBoxButtons.OK);
+                }
+
+
+                var selList = SelShipNoList.ToList();
+                // Cells holding an empty string pass the null filter above, so they are removed
+                // here.
+                selList.RemoveAll(s => s.No == "");
+
+                if (selList.Count == 0)
+                {
+                    MessageBox.Show("対象の送り状NOが記載されたセルを選択してから" + "\r\n" + "アドインのボタンをクリックしてください。", "確認", MessageBoxButtons.OK);
+                    return;
+                }
+
+                DialogResult result;
+
+                if (selList.Count > 100)
+                    result = MessageBox.Show("ヤマト運輸で、" + selList.Count + "件の追跡を始めます。よろしいですか？" + "\r\n" + "\r\n" + "（チェックが完了するまでExcelの画面は操作できなくなります）" + "\r\n" + "\r\n" + "※編集中データは保存をおすすめします。", "確認", MessageBoxButtons.YesNo);
+                else
+                    result = MessageBox.Show("ヤマト運輸で、" + selList.Count + "件の追跡を始めます。よろしいですか？" + "\r\n" + "\r\n" + "※編集中データは保存をおすすめします。", "確認", MessageBoxButtons.YesNo);
+
+                if (result == DialogResult.Yes)
+                {
+                    // Input to Excel stays off until the finally block runs, even when a lookup
+                    // throws.
+                    Globals.ThisAddIn.Application.Interactive = false;
+
+                    //ステータスバー
+
+                    var statusBarVisible = Globals.ThisAddIn.Application.DisplayStatusBar;
+                    Globals.ThisAddIn.Application.DisplayStatusBar = true;
+
+
+
+                    int m = 0;
+                    var nowCount = 0;
+                    var nSlipNo = "";
+                    // The batch count is ceil(n / 10); for example, 23 numbers give 3 posts of 10,
+                    // 10 and 3.
+                    for (int k = 0; k < Math.Ceiling(selList.Count / 10d); k++)
+                    {
+                        var values = new Dictionary<string, string>();
+                        // Each form field is named number01 to number10 by its position in the
+                        // batch. A skipped duplicate leaves a gap in these names.
+                        for (int j = 0; j < 10 && nowCount < selList.Count; j++)
+                        {
+                            // This duplicate check is a substring test against every number sent
+                            // so far, joined into one string.
+                            if (nSlipNo.Contains(selList[nowCount]?.No))
+                            {
+                                nowCount++;
+                            }
+                            else
+                            {
+                                nSlipNo += selList[nowCount].No;
+                                values.Add("number" + (j + 1).ToString("D2"), selList[nowCount].No);
+                                nowCount++;
+                            }
+                        }
+
+                        var authenticationContent = new FormUrlEncodedContent(values);
+
+                        // Each batch is awaited before the next post starts, so only one request
+                        // is in flight at a time.
+                        var response = await client.PostAsync("https://toi.kuronekoyamato.co.jp/cgi-bin/tneko", authenticationContent);
+                        var responseString = await response.Content.ReadAsStringAsync();
+                        var html = responseString;
+                        var parser = new HtmlParser();
+                        var document = await parser.ParseDocumentAsync(html);
+                        var ps = document.QuerySelectorAll(".parts-tracking-invoice-block")
+                            .Select(item =>
+                            {
+                                var slip = item?.QuerySelector("h3.tracking-invoice-block-title")?.TextContent;
+                                // The last 14 characters of the block title hold the number.
+                                // Removing hyphens and the full-width colon lets it match the cell
+                                // value.
+                                var number = slip.Substring(slip.Length - 14).Replace("-", "").Replace("：", "").Trim();
+                                var date = item?.QuerySelector("li:last-child > div.date")?.TextContent;
+                                var status = item?.QuerySelector("h4.tracking-invoice-block-state-title")?.TextContent;
+                                var branch = item?.QuerySelector("li:last-child > div.name")?.TextContent;
+
+                                if (date != "" && date != null)
+                                {
+                                    // The site's date has no year, so the current year is put in
+                                    // front as a trial parse.
+                                    var maybeDate = System.DateTime.Now.ToString("yyyy/") + date.Replace("年", "/").Replace("月", "/").Replace("日", "");
+                                    var dt = DateTime.Parse("2000/01/01");
+                                    DateTime parsed;
+                                    var isDate = System.DateTime.TryParse(maybeDate, out parsed);
+                                    if (isDate == true) {
+                                        if (date.Contains(":"))
+                                        {
+                                            dt = DateTime.Parse(System.DateTime.Now.ToString("yyyy/") + date.Replace("年", "/").Replace("月", "/").Replace("日", ""));
+                                            // A date that falls in the future belongs to last
+                                            // year, for example a late-December entry read in
+                                            // January.
+                                            if (dt > DateTime.Now)
+                                            {
+                                                dt = dt.AddYears(-1);
+                                            }
+                                        }
+                                        else
+                                        {
+                                            dt = DateTime.Parse(date.Replace("年", "/").Replace("月", "/").Replace("日", ""));
+                                        }
+                                        date = dt.ToString("yyyy/MM/dd HH:mm");
+                                    } else
+                                    {
+                                        date = "";
+                                    }
+                                    
+                                }
+
+                                return new { slip = number, date = date, status = status, branch = branch };
+                            });
+
+                        ps.ToList().ForEach(item =>
+                        {
+                            // This repeats the conversion on a date that has already been
+                            // formatted as yyyy/MM/dd HH:mm. Put the current year in front of it
+                            // and the parse fails, so the branch that clears the date runs.
+                            if (item.date != "" & item.date != null)
+                            {
+                                var maybeDate = System.DateTime.Now.ToString("yyyy/") + item.date.Replace("年", "/").Replace("月", "/").Replace("日", "");
+                                var dt = DateTime.Parse("2000/01/01");
+                                var isDate = System.DateTime.TryParse(maybeDate, out dt);
+
+                                if (isDate == true)
+                                {
+                                    if (item.date.Contains(":"))
+                                    {
+
+                                        dt = DateTime.Parse(System.DateTime.Now.ToString("yyyy/") + item.date.Replace("年", "/").Replace("月", "/").Replace("日", ""));
+                                        if (dt > DateTime.Now)
+                                        {
+                                            dt = dt.AddYears(-1);
+                                        }
+                                    }
+                                    else
+                                    {
+                                        dt = DateTime.Parse(item.date.Replace("年", "/").Replace("月", "/").Replace("日", ""));
+                                    }
+                                    item = new { slip = item.slip, date = dt.ToString("yyyy/MM/dd HH:mm"), status = item.status, branch = item.branch };
+                                }
+                                else
+                                {
+                                    item = new { slip = item.slip, date = "", status = item.status, branch = item.branch };
+                                }
+                            }
+
+
+                            // Only the first row holding this number is matched, so a repeated
+                            // number in the selection gets a result in just one row.
+                            int currentRow = selList.FindIndex(0, row => row.No == item.slip);
+
+
+                            // Rows[] is 1-based, while FindIndex gives a 0-based index. The index
+                            // stays correct only because every cell before the match survived the
+                            // null and empty filters.
+                            if (currentRow >= 0)
+                                controlRange.Rows[currentRow + 1].Cells[4, 1].Value2 = item.date + " " + item.status + " " + item.branch;
+
+                            // A result counts as done only when a branch was found. This count is
+                            // the numerator shown in label1.
+                            if (!(item.branch == "" | item.branch == null))
+                                m++;
+                            return;
+                        });
+
+
+                        values = null;
+                        authenticationContent = null;
+                        response = null;
+                        responseString = null;
+                        html = null;
+                        parser = null;
+                        document = null;
+                        ps = null;
+
+                    }
+                    Globals.ThisAddIn.Application.Interactive = true;
+                    //更新ステータス
+                    this.label1.Label = m.ToString() + " / " + selList.Count.ToString() + " 完了";
+
+                    //ステータスバー表示設定を戻す
+                    Globals.ThisAddIn.Application.StatusBar = false;
+                    Globals.ThisAddIn.Application.DisplayStatusBar = statusBarVisible;
+
+                    // The usage count builds up within one calendar day and resets on the first
+                    // run of a new day. It adds every selected number, including those that were
+                    // skipped as duplicates.
+                    if (Settings1.Default.checkdate.ToString("yyyyMMdd") == DateTime.Now.ToString("yyyyMMdd"))
+                    {
+                        Settings1.Default.checkcount = Settings1.Default.checkcount + selList.Count;
+                    }
+                    else
+                    {
+                        Settings1.Default.checkcount = selList.Count;
+                    }
+
+
+
+                    //最終利用日を保存
+                    Settings1.Default.checkdate = DateTime.Now;
+                    // Settings are saved only after a run completes. An exception skips both the
+                    // counter update and the log entry.
+                    Settings1.Default.Save();
+
+                    //使用履歴を保存
+                    Workbook wb = Globals.ThisAddIn.Application.ActiveWorkbook;
+                    var FileName = wb.FullName;
+                    // The log line records the same done/total text that is shown in label1.
+                    this.c.setLog("yamato:" + this.label1.Label, FileName);
+
+
+                    MessageBox.Show("完了しました！", "確認", MessageBoxButtons.OK);
+                }
+            }
+            catch
+            {
+                // The finally block restores Interactive as well. The catch block also sets it
+                // first so that Excel takes input again before the error dialog appears.
+                Globals.ThisAddIn.Application.Interactive = true;
+                MessageBox.Show("処理中にエラーが発生しました。" + "\r\n" + "\r\n" + "※ネットワーク接続を確認いただくか、" + "\r\n" + "　しばらくたってから再度お試しください。", "エラー", MessageBoxButtons.OK);
+                this.label1.Label = "エラー";
+            }
+            finally
+            {
+                Globals.ThisAddIn.Application.Interactive = true;
+            }
+
+        }
+    }
+}
