@@ -11,7 +11,6 @@ using AngleSharp.Dom;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;
 using System.Diagnostics;
-using ExcelAddInNorsatix;
 
 
 namespace ExcelAddInIkkatsu
@@ -66,7 +65,7 @@ namespace ExcelAddInIkkatsu
                 // how many rows are actually read.
                 var SelShipNoList = controlRange.Rows.Cast<Microsoft.Office.Interop.Excel.Range>()
                     .Where((Microsoft.Office.Interop.Excel.Range y) => (y.Value2 != null))
-                    .Select((y) => new { No = y.Value2 });
+                    .Select((y) => new { No = y.Value2, Row = y });
 
                 //無料版の制限チェック
                 if (this.c.CheckLicense() == "無料版上限")
@@ -164,7 +163,7 @@ namespace ExcelAddInIkkatsu
 
                         // Each batch is awaited before the next post starts, so only one request
                         // is in flight at a time.
-                        var response = await client.PostAsync("https://toi.kuronekoyamato.co.jp/cgi-bin/tneko", authenticationContent);
+                        var response = await client.PostAsync(Settings1.Default.YamatoUrl, authenticationContent);
                         var responseString = await response.Content.ReadAsStringAsync();
                         var html = responseString;
                         var parser = new HtmlParser();
@@ -218,49 +217,14 @@ namespace ExcelAddInIkkatsu
 
                         ps.ToList().ForEach(item =>
                         {
-                            // This repeats the conversion on a date that has already been
-                            // formatted as yyyy/MM/dd HH:mm. Put the current year in front of it
-                            // and the parse fails, so the branch that clears the date runs.
-                            if (item.date != "" & item.date != null)
-                            {
-                                var maybeDate = System.DateTime.Now.ToString("yyyy/") + item.date.Replace("年", "/").Replace("月", "/").Replace("日", "");
-                                var dt = DateTime.Parse("2000/01/01");
-                                var isDate = System.DateTime.TryParse(maybeDate, out dt);
-
-                                if (isDate == true)
-                                {
-                                    if (item.date.Contains(":"))
-                                    {
-
-                                        dt = DateTime.Parse(System.DateTime.Now.ToString("yyyy/") + item.date.Replace("年", "/").Replace("月", "/").Replace("日", ""));
-                                        if (dt > DateTime.Now)
-                                        {
-                                            dt = dt.AddYears(-1);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        dt = DateTime.Parse(item.date.Replace("年", "/").Replace("月", "/").Replace("日", ""));
-                                    }
-                                    item = new { slip = item.slip, date = dt.ToString("yyyy/MM/dd HH:mm"), status = item.status, branch = item.branch };
-                                }
-                                else
-                                {
-                                    item = new { slip = item.slip, date = "", status = item.status, branch = item.branch };
-                                }
-                            }
-
-
                             // Only the first row holding this number is matched, so a repeated
                             // number in the selection gets a result in just one row.
                             int currentRow = selList.FindIndex(0, row => row.No == item.slip);
 
 
-                            // Rows[] is 1-based, while FindIndex gives a 0-based index. The index
-                            // stays correct only because every cell before the match survived the
-                            // null and empty filters.
+                            // The result goes into the fourth cell of the matched number's own row.
                             if (currentRow >= 0)
-                                controlRange.Rows[currentRow + 1].Cells[4, 1].Value2 = item.date + " " + item.status + " " + item.branch;
+                                selList[currentRow].Row.Cells[1, 4].Value2 = item.date + " " + item.status + " " + item.branch;
 
                             // A result counts as done only when a branch was found. This count is
                             // the numerator shown in label1.

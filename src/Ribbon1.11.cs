@@ -12,8 +12,14 @@ namespace ExcelAddInIkkatsu
 {
     public partial class Ribbon1 : Microsoft.Office.Tools.Ribbon.RibbonBase
     {
+        private string chkkeisrowcolumn;
+        private string chkjyukyunichiji;
+        private string chkjyukyunichip;
+        private string chkjyukyunichiptag;
+        private XmlDocument xmlDocument = new XmlDocument();
+
         //リボンイベントコード
-        private async void button1_Click(object sender,
+        private async void button3_Click_1(object sender,
             Microsoft.Office.Tools.Ribbon.RibbonControlEventArgs e)
         {
             try
@@ -220,7 +226,7 @@ namespace ExcelAddInIkkatsu
                         string content = await new FormUrlEncodedContent(requestSearch).ReadAsStringAsync();
 
                         // await response fromt the API
-                        var response = await client.GetAsync("https://trackings.post.japanpost.jp/services/srv/search/?" + content);
+                        var response = await client.GetAsync(Settings1.Default.JapanPostUrl + "?" + content);
 
                         var html = await response.Content.ReadAsStringAsync();
 
@@ -493,6 +499,12 @@ namespace ExcelAddInIkkatsu
             // Only the first matching Scrapinng record is returned; null means there was no match.
             return xmlDocument.SelectNodes("/NewDataSet/Scrapinng").Cast<XmlNode>()
                 .FirstOrDefault(x => (x.SelectSingleNode("slipno")?.InnerText ?? "").Replace(" ", "").Replace("-", "") == key);
+        }
+
+        // 全角英数字を半角にする（設定の列名用）
+        private static string ToHankakuCharacter(string text)
+        {
+            return new string(text.Select(ch => (ch >= '０' && ch <= '９') || (ch >= 'Ａ' && ch <= 'Ｚ') || (ch >= 'ａ' && ch <= 'ｚ') ? (char)(ch - 0xFEE0) : ch).ToArray());
         }
     }
 }

@@ -14,12 +14,6 @@ namespace ExcelAddInIkkatsu
 {
     public partial class Ribbon1
     {
-        private static bool IsNoEmpty(dynamic row)
-        {
-            // Only an empty string counts as empty here; null does not.
-            return row.No == "";
-        }
-
         private static (string No, string Date, string State, string Place) ParseTrackingItem(IElement item)
         {
             string title = item.QuerySelector("h3.tracking-invoice-block-title")?.TextContent;
@@ -66,11 +60,6 @@ namespace ExcelAddInIkkatsu
             }
 
             return (no, date, state, place);
-        }
-
-        private static bool HasValue(Range cell)
-        {
-            return cell.Value2 != null;
         }
     }
 }

@@ -3,8 +3,6 @@ using System;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using AngleSharp.Parser.Html;
-using AngleSharp.Dom.Html;
 using Microsoft.Office.Interop.Excel;
 using System.Reflection;
 using AngleSharp.Dom;
@@ -15,7 +13,7 @@ namespace ExcelAddInIkkatsu
 {
     public partial class Ribbon1
     {
-        private sealed class CellCodeReader
+        internal sealed class CellCodeReader
         {
             internal Tuple<object, string> ReadCode(Range cell)
             {

@@ -1,11 +1,8 @@
 using System;
 using Microsoft.Office.Tools.Ribbon;
 using System.Net.Http;
-using AngleSharp.Parser.Html;
-using AngleSharp.Dom.Html;
 using AngleSharp;
 using AngleSharp.Dom;
-using AngleSharp.Extensions;
 
 namespace ExcelAddInIkkatsu
 {

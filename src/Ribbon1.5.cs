@@ -3,14 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using AngleSharp.Dom;
-using ExcelAddInIkkatsu.ext;
-using ExcelAddInIkkatsu.ext.sagawa;
-using ExcelAddInIkkatsu.modules;
 using Microsoft.Office.Tools.Ribbon;
 using System.Linq;
-using ExcelAddInIkkatsu.ext.geo;
-using ExcelAddInIkkatsu.ext.file_exchange;
-using ExcelAddInIkkatsu.ext.shell;
 using Microsoft.Office.Interop.Excel;
 using Application = Microsoft.Office.Interop.Excel.Application;
 using Path = System.IO.Path;
@@ -19,19 +13,8 @@ namespace ExcelAddInIkkatsu
 {
     public partial class Ribbon1
     {
-        private void Ribbon1_Load(object sender, RibbonUIEventArgs e)
-        {
-        }
-
-        // True when the row's number is an empty string.
-        private static bool IsNoEmpty(dynamic row)
-        {
-            // The row is dynamic, so a missing No member fails only at run time.
-            return row.No == "";
-        }
-
         // Reads one tracking result table: number, latest status, delivery state and last detail.
-        private static (string No, string LatestStatus, string DeliveryStatus, string LastDetail) ParseTrackingTable(IElement table)
+        internal static (string No, string LatestStatus, string DeliveryStatus, string LastDetail) ParseTrackingTable(IElement table)
         {
             string header = CleanText(table.QuerySelector("tbody > tr:nth-child(1) > th:nth-child(1)")?.TextContent);
             // Throws if the first header cell is missing (CleanText passes null through) or its
@@ -62,12 +45,6 @@ namespace ExcelAddInIkkatsu
         {
             string text = row.QuerySelector("td:nth-child(3)")?.TextContent.Trim();
             return text != "" && text != null;
-        }
-
-        // True when the cell has a value.
-        private static bool HasValue(Range cell)
-        {
-            return cell.Value2 != null;
         }
 
         private static string CleanText(string text)

@@ -14,12 +14,7 @@ namespace ExcelAddInIkkatsu
 {
     public partial class Ribbon1
     {
-        private static bool IsNoEmpty(dynamic row)
-        {
-            return row.No == "";
-        }
-
-        private static dynamic ParseListItem(IElement item)
+        internal static dynamic ParseListItem(IElement item)
         {
             string status = "";
             string date = "";
@@ -69,12 +64,6 @@ namespace ExcelAddInIkkatsu
             }
 
             return new { Status = status, Date = date, Alert = alert, Detail = detail };
-        }
-
-        private static bool HasValue(Excel.Range cell)
-        {
-            // Value2 is null for a blank cell.
-            return cell.Value2 != null;
         }
     }
 }

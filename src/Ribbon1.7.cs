@@ -20,11 +20,6 @@ namespace ExcelAddInIkkatsu
     public partial class Ribbon1
     {
         public string Descript { get; set; }
-        private void Ribbon1_Load(object sender, RibbonUIEventArgs e)
-        {
-
-        }
-
         private void CommentImageButton_Click(object sender, RibbonControlEventArgs e)
         {
             try
@@ -61,7 +56,7 @@ namespace ExcelAddInIkkatsu
                         var ids = @url[1].Split(new char[] { '&' });
                         // The video ID is the text after "v=" up to the first '&', e.g.
                         // "watch?v=abc&t=5" gives "abc".
-                        var ide = "https://i3.ytimg.com/vi/" + @ids[0].Substring(ids[0].IndexOf("v=") + 2) + "/maxresdefault.jpg";
+                        var ide = Settings1.Default.ThumbnailUrl + @ids[0].Substring(ids[0].IndexOf("v=") + 2) + "/maxresdefault.jpg";
                         // サムネをセル内に挿入する
                         Clipboard.SetImage(Image.FromStream(new WebClient().OpenRead(ide)));
                         // サムネイル挿入
@@ -166,7 +161,7 @@ namespace ExcelAddInIkkatsu
     var client = new HttpClient();
     var html_source = client.GetAsync(url[1]).Result.Content.ReadAsStringAsync().Result.Split(new char[] { '\n' });
     // 画像URLの接頭辞
-    var images_url_head = @"https://images.example/summaries/";
+    var images_url_head = Settings1.Default.SummaryImageUrl;
     // ページ内の要素切り取り
     var 要素 = html_source[1].Split(new char[] { '?' });
     var 要素1 = 要素[1].Split(new char[] { '&' });
@@ -266,7 +261,7 @@ namespace ExcelAddInIkkatsu
     }
 
         // セルの全角数字を半角へ変換し、11文字のIDとセル番地を取り出す
-        private static IEnumerable<object> GetCellIds(Excel.Range range)
+        internal static IEnumerable<object> GetCellIds(Excel.Range range)
         {
             // Deferred: Excel is read only when the result is enumerated, one entry per cell, each
             // an anonymous Id/Address pair.

@@ -163,7 +163,7 @@ namespace ExcelAddInIkkatsu
                             // KEYn=value string for the GET query.
                             FormUrlEncodedContent encodedContent = new FormUrlEncodedContent(data);
                             string content = await encodedContent.ReadAsStringAsync();
-                            HttpResponseMessage responseMessage = await client.GetAsync("https://www.daiichi-kamotsu.co.jp/cgi/W3X05IM.php?" + content);
+                            HttpResponseMessage responseMessage = await client.GetAsync(Settings1.Default.DaiichiUrl + "?" + content);
                             var body = responseMessage.Content;
                             var html = await body.ReadAsStringAsync();
                             // AngleSharpの手続き

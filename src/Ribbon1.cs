@@ -9,6 +9,8 @@ using System.Windows.Forms;
 using System.Net.Http;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 // https://social.msdn.microsoft.com/Forums/vstudio/en-US/16d14ea0-f70e-4a39-8354-7878e57243c6/hi-want-to-compare-web-page-with-data-from-excel-and-insert-result-into-excel?forum=vsto
 
@@ -34,6 +36,20 @@ namespace ExcelAddInIkkatsu
         internal Microsoft.Office.Tools.Ribbon.RibbonLabel label1;
         internal Microsoft.Office.Tools.Ribbon.RibbonLabel label3;
         internal Microsoft.Office.Tools.Ribbon.RibbonLabel label2;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton button1;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton button2;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton button3;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton button4;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton button5;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton button6;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton button7;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton button8;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton button9;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton button10;
+        internal Microsoft.Office.Tools.Ribbon.RibbonGroup group4;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton CommentImageButton;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton SummaryImageButton;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton BtnSelection;
 
         private readonly Class1 c = new Class1();
         private System.ComponentModel.IContainer components = null;
@@ -74,11 +90,16 @@ namespace ExcelAddInIkkatsu
             this.label2 = this.Factory.CreateRibbonLabel();
             this.label3 = this.Factory.CreateRibbonLabel();
             this.label1 = this.Factory.CreateRibbonLabel();
+            this.group4 = this.Factory.CreateRibbonGroup();
+            this.CommentImageButton = this.Factory.CreateRibbonButton();
+            this.SummaryImageButton = this.Factory.CreateRibbonButton();
+            this.BtnSelection = this.Factory.CreateRibbonButton();
             this.backgroundWorker1 = new System.ComponentModel.BackgroundWorker();
             this.tab1.SuspendLayout();
             this.group1.SuspendLayout();
             this.group2.SuspendLayout();
             this.group3.SuspendLayout();
+            this.group4.SuspendLayout();
             this.SuspendLayout();
             // 
             // tab1
@@ -86,6 +107,7 @@ namespace ExcelAddInIkkatsu
             this.tab1.Groups.Add(this.group1);
             this.tab1.Groups.Add(this.group2);
             this.tab1.Groups.Add(this.group3);
+            this.tab1.Groups.Add(this.group4);
             this.tab1.Label = "一括追跡";
             this.tab1.Name = "tab1";
             // 
@@ -110,7 +132,7 @@ namespace ExcelAddInIkkatsu
             this.button1.ScreenTip = "ヤマト運輸";
             this.button1.ShowImage = true;
             this.button1.SuperTip = "選択セルの送り状NOで一括配送チェックをおこないます";
-            this.button1.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.button1_Click);
+            this.button1.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.ShipSearch_Click);
             // 
             // button2
             // 
@@ -132,7 +154,7 @@ namespace ExcelAddInIkkatsu
             this.button3.ScreenTip = "日本郵便/ゆうパック";
             this.button3.ShowImage = true;
             this.button3.SuperTip = "選択セルの送り状NOで一括配送チェックをおこないます";
-            this.button3.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.button3_Click);
+            this.button3.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.button3_Click_1);
             // 
             // button7
             // 
@@ -176,7 +198,7 @@ namespace ExcelAddInIkkatsu
             this.button10.ScreenTip = "第一貨物";
             this.button10.ShowImage = true;
             this.button10.SuperTip = "選択セルの送り状NOで一括配送チェックをおこないます";
-            this.button10.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.button10_Click);
+            this.button10.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.checkBtn_Click);
             // 
             // group2
             // 
@@ -240,6 +262,38 @@ namespace ExcelAddInIkkatsu
             this.label1.Label = "…";
             this.label1.Name = "label1";
             // 
+            // group4
+            // 
+            this.group4.Items.Add(this.CommentImageButton);
+            this.group4.Items.Add(this.SummaryImageButton);
+            this.group4.Items.Add(this.BtnSelection);
+            this.group4.Label = "コメント";
+            this.group4.Name = "group4";
+            // 
+            // CommentImageButton
+            // 
+            this.CommentImageButton.ControlSize = Microsoft.Office.Core.RibbonControlSize.RibbonControlSizeLarge;
+            this.CommentImageButton.Label = "サムネイル取得";
+            this.CommentImageButton.Name = "CommentImageButton";
+            this.CommentImageButton.SuperTip = "アクティブセルのコメントの動画ページからサムネイルとタイトルを取得します";
+            this.CommentImageButton.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.CommentImageButton_Click);
+            // 
+            // SummaryImageButton
+            // 
+            this.SummaryImageButton.ControlSize = Microsoft.Office.Core.RibbonControlSize.RibbonControlSizeLarge;
+            this.SummaryImageButton.Label = "要約画像取得";
+            this.SummaryImageButton.Name = "SummaryImageButton";
+            this.SummaryImageButton.SuperTip = "アクティブセルのコメントのページから要約画像を取得します";
+            this.SummaryImageButton.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.エラーって言われるからTryCatchで囲んでてもだめ);
+            // 
+            // BtnSelection
+            // 
+            this.BtnSelection.ControlSize = Microsoft.Office.Core.RibbonControlSize.RibbonControlSizeLarge;
+            this.BtnSelection.Label = "タッチUI設定";
+            this.BtnSelection.Name = "BtnSelection";
+            this.BtnSelection.SuperTip = "アクティブシートのタッチUIの項目を設定します";
+            this.BtnSelection.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.BtnSelection_Click);
+            // 
             // backgroundWorker1
             // 
             this.backgroundWorker1.DoWork += new System.ComponentModel.DoWorkEventHandler(this.backgroundWorker1_DoWork);
@@ -258,6 +312,8 @@ namespace ExcelAddInIkkatsu
             this.group2.PerformLayout();
             this.group3.ResumeLayout(false);
             this.group3.PerformLayout();
+            this.group4.ResumeLayout(false);
+            this.group4.PerformLayout();
             this.ResumeLayout(false);
         }
 
@@ -279,6 +335,21 @@ namespace ExcelAddInIkkatsu
             // it is this string that the update check compares against the server.
             System.Diagnostics.FileVersionInfo aFileVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
             return aFileVersionInfo.ProductVersion;
+        }
+        // 選択列の、シートの指定行（1行目=見出し、2行目=データ先頭）にある空でない値
+        // -------------------------------------------------------------------------------
+        internal Task<List<string>> ReadMidashi(Microsoft.Office.Interop.Excel.Range selection, Microsoft.Office.Interop.Excel.Worksheet ws, int row)
+        {
+            var vals = new List<string>();
+            foreach (Microsoft.Office.Interop.Excel.Range area in selection.Areas)
+            {
+                foreach (Microsoft.Office.Interop.Excel.Range column in area.Columns)
+                {
+                    var value = ws.Cells[row, column.Column].Value2;
+                    if (value != null && value.ToString() != "") vals.Add(value.ToString());
+                }
+            }
+            return Task.FromResult(vals);
         }
         // -------------------------------------------------------------------------------
         private void Ribbon1_Load(object sender, RibbonUIEventArgs e)
@@ -421,7 +492,7 @@ namespace ExcelAddInIkkatsu
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 // The HttpClient is a single static instance shared by every click rather than one
                 // per request, so the same client is reused for each update check.
-                HttpResponseMessage res = await client.GetAsync("https://tracker-tools.example/ikkatsu/download/ver.txt");
+                HttpResponseMessage res = await client.GetAsync(Settings1.Default.VerUrl);
                 string responseData = await res.Content.ReadAsStringAsync();
                 // Any empty body or one longer than 8 characters is treated as a failed lookup, so
                 // an error page or an unexpectedly long reply never reaches the version comparison
