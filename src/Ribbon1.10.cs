@@ -75,7 +75,7 @@ namespace ExcelAddInIkkatsu
                     DialogResult res = MessageBox.Show("1日、15件の追跡上限に達しました。" + "\r\n" + "\r\n" + "※件数無制限のPRO版ライセンスを入手しますか？", "確認", MessageBoxButtons.YesNo);
                     if (res == DialogResult.Yes)
                     {
-                        Process.Start("https://license-shop.example/pro/?ref=limit15");
+                        OpenPage("https://license-shop.example/pro/?ref=limit15");
                     }
                     return;
                 }
@@ -84,7 +84,7 @@ namespace ExcelAddInIkkatsu
                     DialogResult res = MessageBox.Show("1日、15件の追跡上限に達しました。" + "\r\n" + "\r\n" + "（ライセンスキーの有効期限が終了しました。）" + "\r\n" + "\r\n" + "件数無制限のPRO版ライセンスを入手しますか？", "確認", MessageBoxButtons.YesNo);
                     if (res == DialogResult.Yes)
                     {
-                        Process.Start("https://license-shop.example/pro/?ref=limit15");
+                        OpenPage("https://license-shop.example/pro/?ref=limit15");
                     }
                     return;
                 }

@@ -84,7 +84,7 @@ namespace ExcelAddInIkkatsu
 
                     if (checkssag == DialogResult.Yes)
                     {
-                        System.Diagnostics.Process.Start("https://addin-vendor.example/pro/?ref=limit15");
+                        OpenPage("https://addin-vendor.example/pro/?ref=limit15");
                     }
 
                     return;
@@ -99,7 +99,7 @@ namespace ExcelAddInIkkatsu
 
                     if (checkssag == DialogResult.Yes)
                     {
-                        System.Diagnostics.Process.Start("https://addin-vendor.example/pro/?ref=limit15");
+                        OpenPage("https://addin-vendor.example/pro/?ref=limit15");
                     }
 
                     return;

@@ -60,7 +60,7 @@ namespace ExcelAddInIkkatsu
                     DialogResult dialogResult = MessageBox.Show("1日、15件の追跡上限に達しました。\r\n\r\n※件数無制限のPRO版ライセンスを入手しますか？", "確認", MessageBoxButtons.YesNo);
                     if (dialogResult == DialogResult.Yes)
                     {
-                        Process.Start("https://vendor.example/pro/?ref=limit15");
+                        OpenPage("https://vendor.example/pro/?ref=limit15");
                     }
                 }
                 else if (this.c.CheckLicense() == "無料版上限期限切れ")
@@ -68,7 +68,7 @@ namespace ExcelAddInIkkatsu
                     DialogResult dialogResult = MessageBox.Show("1日、15件の追跡上限に達しました。\r\n\r\n（ライセンスキーの有効期限が終了しました。）\r\n\r\n件数無制限のPRO版ライセンスを入手しますか？", "確認", MessageBoxButtons.YesNo);
                     if (dialogResult == DialogResult.Yes)
                     {
-                        Process.Start("https://vendor.example/pro/?ref=limit15");
+                        OpenPage("https://vendor.example/pro/?ref=limit15");
                     }
                 }
                 else

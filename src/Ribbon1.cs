@@ -475,9 +475,22 @@ namespace ExcelAddInIkkatsu
         private void button5_Click(object sender, RibbonControlEventArgs e)
         {
             // The help page opens in the default browser through the shell. The log entry is
-            // written only after Process.Start returns.
-            Process.Start("https://tracker-tools.example/faq/?ref=addin_help");
+            // written only after OpenPage returns.
+            OpenPage("https://tracker-tools.example/faq/?ref=addin_help");
             c.setLog("btn_help", "");
+        }
+
+        // 既定のブラウザーでページを開く（Mono は URL のシェル実行に失敗するので xdg-open に渡す）
+        internal static void OpenPage(string url)
+        {
+            try
+            {
+                Process.Start(url);
+            }
+            catch (Win32Exception)
+            {
+                Process.Start("xdg-open", url);
+            }
         }
 
         private static readonly HttpClient client = new HttpClient(); //クラス外に作る
@@ -502,7 +515,7 @@ namespace ExcelAddInIkkatsu
                     DialogResult YesNoGoPage = MessageBox.Show("最新バージョン情報を取得できないようです…。\r\n（ネットワークが利用できない等）\r\n\r\n最新バージョン公開ページにアクセスしますか？", "確認", MessageBoxButtons.YesNo);
                     if (YesNoGoPage == DialogResult.Yes)
                     {
-                        Process.Start("https://tracker-tools.example/ikkatsu/?ref=addin_verup");
+                        OpenPage("https://tracker-tools.example/ikkatsu/?ref=addin_verup");
                     }
                 }
                 else
@@ -521,7 +534,7 @@ namespace ExcelAddInIkkatsu
                         DialogResult YesNoUpdate = MessageBox.Show("最新バージョン:" + LastVer.ToString() + " がダウンロードできます。\r\nダウンロードページを今すぐ表示しますか？", "確認", MessageBoxButtons.YesNo);
                         if (YesNoUpdate == DialogResult.Yes)
                         {
-                            Process.Start("https://tracker-tools.example/ikkatsu/download/");
+                            OpenPage("https://tracker-tools.example/ikkatsu/download/");
                         }
                     }
                 }
@@ -531,7 +544,7 @@ namespace ExcelAddInIkkatsu
                 DialogResult YesNoGoPage = MessageBox.Show("最新バージョン情報を取得できないようです…。\r\n（ネットワークが利用できない等）\r\n\r\n最新バージョン公開ページにアクセスしますか？", "確認", MessageBoxButtons.YesNo);
                 if (YesNoGoPage == DialogResult.Yes)
                 {
-                    Process.Start("https://tracker-tools.example/ikkatsu/?ref=addin_verup");
+                    OpenPage("https://tracker-tools.example/ikkatsu/?ref=addin_verup");
                 }
             }
         }
