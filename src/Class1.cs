@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using AngleSharp.Html.Parser;
 using Microsoft.Office.Interop.Excel;
@@ -32,7 +31,7 @@ namespace ExcelAddInIkkatsu
             try
             {
                 var query = new FormUrlEncodedContent(new Dictionary<string, string> { { "mail", Settings1.Default.mail }, { "key", Settings1.Default.licensekey } });
-                string answer = Task.Run(async () => await client.GetStringAsync(Settings1.Default.LicenseUrl + "?" + await query.ReadAsStringAsync())).Result;
+                string answer = client.GetStringAsync(Settings1.Default.LicenseUrl + "?" + query.ReadAsStringAsync().Result).Result;
                 if (answer.Trim() == "OK") return "PRO版";
             }
             catch { }
@@ -95,7 +94,7 @@ namespace ExcelAddInIkkatsu
                 {
                     var batch = list.Skip(k).Take(10).ToList();
                     var query = new FormUrlEncodedContent(batch.Select((code, j) => new KeyValuePair<string, string>(param + (j + 1), code.Item1)));
-                    string html = Task.Run(async () => await client.GetStringAsync(url + "?" + await query.ReadAsStringAsync())).Result;
+                    string html = client.GetStringAsync(url + "?" + query.ReadAsStringAsync().Result).Result;
                     var document = parser.ParseDocument(html);
                     if (key == "Fuku")
                     {

@@ -69,9 +69,12 @@ public sealed class Host : IDisposable
         return port;
     }
 
+    // Mono sets up its web stack on the first request; a test thread that blocks on that first request hangs.
     private static SitesServer StartServer()
     {
         foreach (var file in new[] { "shipments.tsv", "ver.txt" }) File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(Folder, file));
-        return new SitesServer(Port, Folder);
+        var server = new SitesServer(Port, Folder);
+        new System.Net.WebClient().DownloadString("http://127.0.0.1:" + Port + "/ver.txt");
+        return server;
     }
 }
