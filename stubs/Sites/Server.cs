@@ -87,10 +87,11 @@ public class SitesServer
         }
     }
 
-    // The numbers sent under prefix1, prefix2 … (in request order), each rendered with its history.
+    // The numbers sent under prefix1, prefix2 … (in request order; text that is no number gets no result), each with its history.
     private string Pages(string carrier, string prefix, NameValueCollection form, Func<string, string[][], string> render)
     {
-        var numbers = form.AllKeys.Where(k => k != null && k.StartsWith(prefix) && k.Substring(prefix.Length).All(char.IsDigit)).Select(k => form[k]);
+        var numbers = form.AllKeys.Where(k => k != null && k.StartsWith(prefix) && k.Substring(prefix.Length).All(char.IsDigit)).Select(k => form[k])
+            .Where(no => System.Text.RegularExpressions.Regex.IsMatch(no, "^[0-9A-Za-z]+$"));
         return string.Concat(numbers.Select(no => render(no, History(carrier, no))));
     }
 
