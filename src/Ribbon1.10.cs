@@ -62,10 +62,11 @@ namespace ExcelAddInIkkatsu
 
 
                 // This query is lazy. The Take(15) calls below and the ToList call later decide
-                // how many rows are actually read.
-                var SelShipNoList = controlRange.Rows.Cast<Microsoft.Office.Interop.Excel.Range>()
+                // how many rows are actually read. Rows are taken area by area, as Rows of a
+                // range with several areas gives only the first area's rows.
+                var SelShipNoList = controlRange.Areas.Cast<Range>().SelectMany(a => a.Rows.Cast<Microsoft.Office.Interop.Excel.Range>())
                     .Where((Microsoft.Office.Interop.Excel.Range y) => (y.Value2 != null))
-                    .Select((y) => new { No = y.Value2, Row = y });
+                    .Select((y) => new { No = y.Value2.ToString(), Row = y });
 
                 //無料版の制限チェック
                 if (this.c.CheckLicense() == "無料版上限")
@@ -145,15 +146,15 @@ namespace ExcelAddInIkkatsu
                         // batch. A skipped duplicate leaves a gap in these names.
                         for (int j = 0; j < 10 && nowCount < selList.Count; j++)
                         {
-                            // This duplicate check is a substring test against every number sent
-                            // so far, joined into one string.
-                            if (nSlipNo.Contains(selList[nowCount]?.No))
+                            // This duplicate check looks for the whole number among every number
+                            // sent so far, joined with commas.
+                            if (("," + nSlipNo).Contains("," + selList[nowCount]?.No + ","))
                             {
                                 nowCount++;
                             }
                             else
                             {
-                                nSlipNo += selList[nowCount].No;
+                                nSlipNo += selList[nowCount].No + ",";
                                 values.Add("number" + (j + 1).ToString("D2"), selList[nowCount].No);
                                 nowCount++;
                             }
@@ -207,7 +208,8 @@ namespace ExcelAddInIkkatsu
                                         date = dt.ToString("yyyy/MM/dd HH:mm");
                                     } else
                                     {
-                                        date = "";
+                                        // A date that already has its year is read as it stands.
+                                        date = DateTime.TryParse(date.Replace("年", "/").Replace("月", "/").Replace("日", ""), out parsed) ? parsed.ToString("yyyy/MM/dd HH:mm") : "";
                                     }
                                     
                                 }

@@ -52,8 +52,8 @@ namespace ExcelAddInIkkatsu
                         //取り直す
                         var rrrr = string.Join(",", rngarry);
 
-                        // The areas are joined with commas and read back as one range so that the
-                        // later Rows enumeration covers every column.
+                        // The areas are joined with commas and read back as one range; the rows
+                        // below are then taken area by area.
                         rng = wsht.Range[rrrr];
                     }
                     else
@@ -66,10 +66,11 @@ namespace ExcelAddInIkkatsu
                 //yyy.Valueがnullなら取り除く
                 //すべての行を取る
 
-                var selshiplist = rng.Rows.Cast<Microsoft.Office.Interop.Excel.Range>().Where(y => y.Value2 != null)
+                // Rows of a range with several areas gives only the first area's rows.
+                var selshiplist = rng.Areas.Cast<Microsoft.Office.Interop.Excel.Range>().SelectMany(a => a.Rows.Cast<Microsoft.Office.Interop.Excel.Range>()).Where(y => y.Value2 != null)
                     .Select(ca => new
                     {
-                        No = ca.Value2,
+                        No = ca.Value2.ToString(),
                         Address = ca.Address[Type.Missing, Type.Missing, Microsoft.Office.Interop.Excel.XlReferenceStyle.xlA1, Type.Missing, Type.Missing]
                     });
 
@@ -187,17 +188,15 @@ namespace ExcelAddInIkkatsu
                         // than ten numbers while later numbers move into the next batch.
                         for (int i = 0; i < 10 && j < SelShipNoList.Count; i++)
                         {
-                            // Duplicates are found by substring search on the joined string, so a
-                            // number that sits inside an earlier, longer number is also skipped.
-                            if (idnoList.Contains(SelShipNoList[j]?.No))
+                            // Duplicates are found in the comma-separated list of the numbers sent
+                            // so far, so only a whole number counts as a repeat.
+                            if (("," + idnoList).Contains("," + SelShipNoList[j]?.No + ","))
                             {
                                 j += 1;
                             }
                             else
                             {
-                                // The numbers are concatenated with no separator, which is what
-                                // makes the substring match above possible.
-                                idnoList += SelShipNoList[j].No;
+                                idnoList += SelShipNoList[j].No + ",";
 
                                 // data to be sent
                                 requestSearch.Add("requestNo" + (i + 1).ToString("D1"), SelShipNoList[j].No);
@@ -208,11 +207,11 @@ namespace ExcelAddInIkkatsu
                         }
 
                         // A batch with exactly one number gets a second filler number in
-                        // requestNo2; the filler row is then skipped because no selected cell
-                        // matches it.
+                        // requestNo2 (requestNo1 when the number itself sits there); the filler
+                        // row is then skipped because no selected cell matches it.
                         if (cr == 1)
                         {
-                            requestSearch.Add("requestNo2", "000000000000");
+                            requestSearch.Add(requestSearch.ContainsKey("requestNo2") ? "requestNo1" : "requestNo2", "000000000000");
                         }
 
                         //その他
@@ -249,7 +248,7 @@ namespace ExcelAddInIkkatsu
                                                      No = item.QuerySelector("td:nth-child(1)")?.TextContent;
                                                      //スペースの取得状態が変わった
                                                      No = No.Replace("-", "").Replace(" ", "").Trim();
-                                                     Name = item.QuerySelector("td:nth-child(3)")?.TextContent.Replace("\t", "").Replace("\r\n", "").Replace("\r", "").Replace("\n", "").Replace("<br>", " ").Trim();
+                                                     Name = item.QuerySelector("td:nth-child(3)")?.InnerHtml.Replace("\t", "").Replace("\r\n", "").Replace("\r", "").Replace("\n", "").Replace("<br>", " ").Trim();
                                                      Status = item.QuerySelector("td:nth-child(4)")?.TextContent;
                                                      TimeST = item.QuerySelector("td:nth-child(5)")?.TextContent;
                                                  }
@@ -282,12 +281,12 @@ namespace ExcelAddInIkkatsu
                                 var rngAddress = wsht.Range[aaa.Address];
 
                                 // With no column configured, the target depends on the cell to the
-                                // left: if it is empty the result goes one column right, otherwise
-                                // a new column is inserted at the number's own position.
+                                // left (none for the first column): if it is empty the result goes
+                                // one column right, otherwise new columns are made right of the number.
                                 if (string.IsNullOrWhiteSpace(Settings1.Default.chkkeisrowcolumn))
                                 {
                                     //左の列を調べる場合
-                                    var cValue = wsht.Cells[rngAddress.Row, rngAddress.Column - 1].Value;
+                                    var cValue = rngAddress.Column > 1 ? wsht.Cells[rngAddress.Row, rngAddress.Column - 1].Value : null;
 
                                     if (cValue == null)
                                     {
@@ -301,14 +300,14 @@ namespace ExcelAddInIkkatsu
                                     {
                                         //ある場合
                                         //新しく列を挿入して「配達完了」を入れる
-                                        var cclmno = rngAddress.Column;
+                                        var cclmno = rngAddress.Column + 1;
                                         var ccelltargert = wsht.Cells[rngAddress.Row, cclmno];
-                                        // Inserting shifts the number cell and everything to its
-                                        // right by one column, while rngAddress keeps its old
-                                        // address for the writes below.
-                                        ccelltargert.EntireColumn.Insert();
+                                        // Two columns, for the date and the status, are inserted right
+                                        // of the number only while that cell is taken, so the numbers
+                                        // keep their addresses and nothing is written over.
+                                        if (ccelltargert.Value2 != null) ccelltargert.Resize[1, 2].EntireColumn.Insert();
 
-                                        ccelltargert.Value2 = item.Name;
+                                        wsht.Cells[rngAddress.Row, cclmno].Value2 = item.Name;
                                     }
                                 }
                                 else
@@ -328,7 +327,7 @@ namespace ExcelAddInIkkatsu
                                     // A neighbouring cell that contains "202" or parses as a date
                                     // is taken as an existing date, so the status moves one column
                                     // further right so the date is kept.
-                                    if ((cValue ?? "").IndexOf("202") > -1 || System.DateTime.TryParse(cValue, out DateTime _))
+                                    if (Convert.ToString((object)cValue).IndexOf("202") > -1 || System.DateTime.TryParse(Convert.ToString((object)cValue), out DateTime _))
                                     {
                                         wsht.Cells[rngAddress.Row, rngAddress.Column + 2].Value = item.Status;
                                     }

@@ -53,9 +53,9 @@ namespace ExcelAddInIkkatsu
                 }
                 else
                 {
-                    // An unparseable date becomes empty, so the cell shows nothing rather than raw
-                    // text.
-                    date = "";
+                    // A date that already has its year is read as it stands; an unparseable date
+                    // becomes empty, so the cell shows nothing rather than raw text.
+                    date = DateTime.TryParse(date.Replace("年", "/").Replace("月", "/").Replace("日", ""), out check) ? check.ToString("yyyy/MM/dd HH:mm") : "";
                 }
             }
 

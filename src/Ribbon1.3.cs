@@ -19,7 +19,7 @@ namespace ExcelAddInIkkatsu
             {
                 string data = cell.Address[Type.Missing, Type.Missing, Microsoft.Office.Interop.Excel.XlReferenceStyle.xlA1, Type.Missing, Type.Missing];
                 // Full-width digits are mapped first so that the digit filter below keeps them.
-                dynamic hash = (cell.Columns[1, Type.Missing]).Value2?.ToString().Replace("０", "0").Replace("１", "1").Replace("２", "2").Replace("３", "3").Replace("４", "4").Replace("５", "5").Replace("６", "6").Replace("７", "7").Replace("８", "8").Replace("９", "9");
+                dynamic hash = (cell.Columns[1, Type.Missing]).Value2?.ToString().Replace("０", "0").Replace("１", "1").Replace("２", "2").Replace("３", "3").Replace("４", "4").Replace("５", "5").Replace("６", "6").Replace("７", "7").Replace("８", "8").Replace("９", "9") ?? "";
                 dynamic alnum = hash;
                 hash = Regex.Replace(hash, @"[^0-9]", "");
                 hash = hash.Trim();

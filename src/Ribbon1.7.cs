@@ -46,7 +46,7 @@ namespace ExcelAddInIkkatsu
                     using (HttpClient hc = new HttpClient())
                     {
                         // 非同期メソッド→同期メソッドへ
-                        var res = hc.GetAsync(url[1]).Result.Content.ReadAsStringAsync().Result;
+                        var res = new AngleSharp.Html.Parser.HtmlParser().ParseDocument(hc.GetAsync(url[1]).Result.Content.ReadAsStringAsync().Result).Title;
                         // 余計な要素からタイトル情報を除去する
                         res = res.Replace(" - YouTube", "");
                         coment_head[1] = res;
@@ -58,9 +58,10 @@ namespace ExcelAddInIkkatsu
                         // "watch?v=abc&t=5" gives "abc".
                         var ide = Settings1.Default.ThumbnailUrl + @ids[0].Substring(ids[0].IndexOf("v=") + 2) + "/maxresdefault.jpg";
                         // サムネをセル内に挿入する
-                        Clipboard.SetImage(Image.FromStream(new WebClient().OpenRead(ide)));
-                        // サムネイル挿入
-                        var base64 = Clipboard.GetText();
+                        var thumbnail = Image.FromStream(new WebClient().OpenRead(ide));
+                        Clipboard.SetImage(thumbnail);
+                        // サムネイル挿入（クリップボードの画像は文字にならないので、画像をBase64にする）
+                        var base64 = Convert.ToBase64String((byte[])new ImageConverter().ConvertTo(thumbnail, typeof(byte[])));
                         // Grows the array to four lines so index 3 exists. Lines added as padding
                         // are null and String.Join writes them as empty.
                         Array.Resize(ref coment_head, 4);
@@ -149,7 +150,7 @@ namespace ExcelAddInIkkatsu
             // from the same ten colours.
             Random random = new Random();
             int index = random.Next(work_list_claxon.Count);
-            activeCell.Interior.Color = work_list_claxon[index].ToArgb();
+            activeCell.Interior.Color = ColorTranslator.ToOle(work_list_claxon[index]);
 
 
     // コメント文と取得URL
@@ -195,7 +196,7 @@ namespace ExcelAddInIkkatsu
 
     // クリップボードに挿入
     Clipboard.SetImage(image);
-    var base64 = Clipboard.GetText();
+    var base64 = Convert.ToBase64String((byte[])new ImageConverter().ConvertTo(image, typeof(byte[])));
 
     // サムネ用処理スタート
     if (coment_head.Length <= 3)
@@ -252,7 +253,7 @@ namespace ExcelAddInIkkatsu
     //プロパティ
     Globals.ThisAddIn.Application.get_Range("S3").set_Value(System.Reflection.Missing.Value, "一括取得可能");
     int index2 = random.Next(work_list_claxon.Count);
-    Globals.ThisAddIn.Application.get_Range("S3").Interior.Color = work_list_claxon[index2].ToArgb();
+    Globals.ThisAddIn.Application.get_Range("S3").Interior.Color = ColorTranslator.ToOle(work_list_claxon[index2]);
     }
     catch(Exception ex)
     {
@@ -270,7 +271,7 @@ namespace ExcelAddInIkkatsu
                 string address = cell.get_Address(Type.Missing, Type.Missing, Excel.XlReferenceStyle.xlA1, Type.Missing, Type.Missing);
                 var value = cell.Columns[1].Value2;
                 //全角を半角へ変換対象は「0123456789」
-                var id = value?.ToString().Replace("０", "0").Replace("１", "1").Replace("２", "2").Replace("３", "3").Replace("４", "4").Replace("５", "5").Replace("６", "6").Replace("７", "7").Replace("８", "8").Replace("９", "9");
+                var id = value?.ToString().Replace("０", "0").Replace("１", "1").Replace("２", "2").Replace("３", "3").Replace("４", "4").Replace("５", "5").Replace("６", "6").Replace("７", "7").Replace("８", "8").Replace("９", "9") ?? "";
                 id = Regex.Replace(id, "[^0-9]", "");
                 id = id.Trim();
                 // After stripping non-digits, longer strings keep their first 11 digits and

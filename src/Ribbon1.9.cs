@@ -51,7 +51,8 @@ namespace ExcelAddInIkkatsu
                 }
                 // This query is lazy. The Take(15) below limits it before ToList, and empty-string
                 // cells still count toward those 15 because they are removed only after the cap.
-                var rangeRows = range.Rows.Cast<Microsoft.Office.Interop.Excel.Range>()
+                // Rows of a range with several areas gives only the first area's rows.
+                var rangeRows = range.Areas.Cast<Microsoft.Office.Interop.Excel.Range>().SelectMany(a => a.Rows.Cast<Microsoft.Office.Interop.Excel.Range>())
                     .Where(y => y.Value2 != null)
                     .Select(item => new { No = item.Value2.ToString(), Address = item.Address[Type.Missing, Type.Missing, XlReferenceStyle.xlA1, Type.Missing, Type.Missing] });
                 // チェック
@@ -129,21 +130,21 @@ namespace ExcelAddInIkkatsu
                             // skipped, so a batch with repeats sends fewer than 10 keys.
                             for (;  j < 10 && n < SelShipNoList.Count; j++)
                             {
-                                // A number is skipped when its text already occurs in the
-                                // accumulated query string of every earlier batch.
-                                if (query.Contains(SelShipNoList[n]?.No))
+                                // A number is skipped when it is already in the comma-separated
+                                // list of every number taken so far.
+                                if (("," + query).Contains("," + SelShipNoList[n]?.No + ","))
                                 {
                                     n++;
                                 }
                                 else
                                 {
-                                    query += SelShipNoList[n].No;
+                                    query += SelShipNoList[n].No + ",";
                                     // Slots 0 to 8 go to KEY1 through KEY9, and the tenth slot
                                     // goes to KEY0, so a full batch uses keys KEY0 to KEY9.
                                     if (j == 9)
                                     {
                                         data.Add("KEY0", SelShipNoList[n].No);
-                                        sStr = SelShipNoList[n].No;
+                                        sStr += "," + SelShipNoList[n].No;
                                         n++;
                                     }
                                     else

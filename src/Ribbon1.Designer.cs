@@ -17,7 +17,7 @@ namespace ExcelAddInIkkatsu
             {
                 no = ((AngleSharp.Dom.INode)((AngleSharp.Dom.IParentNode)item).QuerySelector("td:nth-child(1)"))?.TextContent;
                 type = no.Replace("-", "").Replace(" ", "").Trim();
-                lengths = ((AngleSharp.Dom.INode)((AngleSharp.Dom.IParentNode)item).QuerySelector("td:nth-child(3)"))?.TextContent.Replace("\t", "").Replace("\r\n", "").Replace("\r", "").Replace("\n", "").Replace("<br>", " ").Trim();
+                lengths = ((AngleSharp.Dom.IParentNode)item).QuerySelector("td:nth-child(3)")?.InnerHtml.Replace("\t", "").Replace("\r\n", "").Replace("\r", "").Replace("\n", "").Replace("<br>", " ").Trim();
                 num = ((AngleSharp.Dom.INode)((AngleSharp.Dom.IParentNode)item).QuerySelector("td:nth-child(4)"))?.TextContent;
                 mount = ((AngleSharp.Dom.INode)((AngleSharp.Dom.IParentNode)item).QuerySelector("td:nth-child(5)"))?.TextContent;
             }

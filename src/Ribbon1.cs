@@ -506,7 +506,7 @@ namespace ExcelAddInIkkatsu
                 // The HttpClient is a single static instance shared by every click rather than one
                 // per request, so the same client is reused for each update check.
                 HttpResponseMessage res = await client.GetAsync(Settings1.Default.VerUrl);
-                string responseData = await res.Content.ReadAsStringAsync();
+                string responseData = (await res.Content.ReadAsStringAsync()).Trim();
                 // Any empty body or one longer than 8 characters is treated as a failed lookup, so
                 // an error page or an unexpectedly long reply never reaches the version comparison
                 // and falls through to the same prompt as a network failure.
@@ -522,9 +522,8 @@ namespace ExcelAddInIkkatsu
                 {
                     string LastVer = responseData; // サーバー上のVer.
                     string MyVer = GetMyVersion();  // 自分のVer.
-                    // This is an exact string comparison with the assembly's ProductVersion, so a
-                    // trailing newline or space in the server file makes the versions look
-                    // different and offers an update even when they match.
+                    // This is an exact string comparison with the assembly's ProductVersion; the
+                    // server file's surrounding spaces and newline were trimmed when it was read.
                     if (LastVer == MyVer)
                     {
                         DialogResult YesNoGoPage = MessageBox.Show("ご利用のツールは最新バージョンです！", "確認", MessageBoxButtons.OK);

@@ -13,10 +13,12 @@ public class CommentTests
         {
             host.Click("サムネイル取得");
             var cell = ((Excel.Worksheet)host.App.ActiveSheet).Data[(2, 1)];
-            Assert.Equal("動画)" + url + nl + "サンプル動画 abc123" + nl + nl + nl, cell.Comment.Text());
+            string png = (string)host["L5"];
+            Assert.StartsWith("iVBORw0KGgo", png);
+            Assert.Equal("動画)" + url + nl + "サンプル動画 abc123" + nl + nl + png + nl, cell.Comment.Text());
             Assert.Equal("サンプル動画 -> " + url, cell.Link);
             Assert.Equal(ColorTranslator.ToOle(Color.Pink), cell.Color);
-            Assert.Equal(new object[] { "サンプル動画 abc123", url, null, "抜粋", null }, new[] { host["L3"], host["L4"], host["L5"], host["L6"], host["L7"] });
+            Assert.Equal(new object[] { "サンプル動画 abc123", url, "抜粋", null }, new[] { host["L3"], host["L4"], host["L6"], host["L7"] });
             Assert.Contains("GET /vi/abc123/maxresdefault.jpg", Host.Requests());
         }
         using (var host = new Host("動画|サンプル", "A2", "メモ\nサンプル"))
@@ -38,6 +40,7 @@ public class CommentTests
             Assert.Equal("サンプル要約 -> " + url, cell.Link);
             Assert.NotNull(cell.Color);
             Assert.Equal(new object[] { "img>サンプル要約", url, "抜粋", "一括取得可能" }, new[] { host["L3"], host["L4"], host["L6"], host["S3"] });
+            Assert.StartsWith("iVBORw0KGgo", (string)host["L5"]);
             Assert.Contains("GET /summaries/s01.png", Host.Requests());
         }
     }

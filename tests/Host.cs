@@ -38,6 +38,7 @@ public sealed class Host : IDisposable
         s.licensekey = key;
         s.checkcount = count;
         s.checkdate = DateTime.Now.AddDays(-daysAgo);
+        s.chkkeisrowcolumn = "";
         string url = "http://127.0.0.1:" + Port + "/";
         (s.YamatoUrl, s.JapanPostUrl, s.DaiichiUrl, s.SagawaUrl) = (url + "yamato", url + "japanpost", url + "daiichi", url + "sagawa");
         (s.FukuyamaUrl, s.SeinoUrl, s.AskulUrl, s.VerUrl) = (url + "fukuyama", url + "seino", url + "askul", url + "ver.txt");
@@ -47,7 +48,11 @@ public sealed class Host : IDisposable
 
     public void Click(string label) => ExcelHost.Click(AddIn, label);
     public string Label(string name) => ExcelHost.Controls(AddIn).First(c => c.Name == name).Label;
-    public object this[string address] => ((Excel.Worksheet)App.ActiveSheet).Range[address].Value2;
+    public object this[string address]
+    {
+        get => ((Excel.Worksheet)App.ActiveSheet).Range[address].Value2;
+        set => ((Excel.Worksheet)App.ActiveSheet).Range[address].Value2 = value;
+    }
     public static string LastLog() => File.ReadAllLines(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ExcelAddInIkkatsu", "log.txt")).Last();
     public static string Requests() { lock (Server.Log) return string.Join("\n", Server.Log); }
 

@@ -24,6 +24,18 @@ public class TrackingTests
     }
 
     [Fact]
+    public void Yamato_ReadsANumberCellAndADateWithItsYear()
+    {
+        Host.Fresh();
+        using (var host = new Host("番号|x", "A2"))
+        {
+            host["A2"] = 777788889999d;
+            host.Click("ヤマト運輸");
+            Assert.Equal("2025/12/10 12:00 配達完了 品川センター", host["D2"]);
+        }
+    }
+
+    [Fact]
     public void JapanPost_WritesDateThenStatus()
     {
         Host.Fresh();
@@ -35,6 +47,48 @@ public class TrackingTests
             Assert.Equal("3 / 3 完了", host.Label("label1"));
             Assert.Equal(3, Settings1.Default.checkcount);
             Assert.Contains("yupack:3 / 3 完了", Host.LastLog());
+        }
+        // Number cells in the first column and in a second area.
+        Host.Fresh();
+        using (var host = new Host("番号,,,,番号|x,,,,y", "A2,E2"))
+        {
+            (host["A2"], host["E2"]) = (123456789012d, 987654321098d);
+            host.Click("日本郵便");
+            Assert.Equal(new object[] { "2026/12/10 14:20", "お届け済み", "2026/12/11 09:00", "到着" }, new[] { host["B2"], host["C2"], host["F2"], host["G2"] });
+        }
+        // A number next to a number cell, with the date column set.
+        Host.Fresh();
+        Settings1.Default.chkkeisrowcolumn = "Ｅ";
+        using (var host = new Host(",番号,数|,123456789012,x", "B2"))
+        {
+            host["C2"] = 5d;
+            host.Click("日本郵便");
+            Assert.Equal(new object[] { "お届け済み", "2026/12/10 14:20" }, new[] { host["C2"], host["E2"] });
+        }
+    }
+
+    [Fact]
+    public void JapanPost_KeepsTheNumbersAndTheirNeighboursWhereTheLeftCellIsFilled()
+    {
+        Host.Fresh();
+        using (var host = new Host("品名,番号,メモ|A,123456789012,x|B,987654321098,y", "B2:B3"))
+        {
+            host.Click("日本郵便");
+            Assert.Equal(new object[] { "123456789012", "2026/12/10 14:20", "お届け済み", "x" }, new[] { host["B2"], host["C2"], host["D2"], host["E2"] });
+            Assert.Equal(new object[] { "987654321098", "2026/12/11 09:00", "到着", "y" }, new[] { host["B3"], host["C3"], host["D3"], host["E3"] });
+        }
+    }
+
+    [Fact]
+    public void JapanPost_SendsALoneNumberAfterARepeatWithTheFiller()
+    {
+        Host.Fresh();
+        var numbers = string.Join("|", Enumerable.Range(1, 10).Select(i => (100000000000 + i).ToString()));
+        using (var host = new Host("番号|" + numbers + "|100000000001|123456789012", "A2:A13"))
+        {
+            host.Click("日本郵便");
+            Assert.Equal("2026/12/10 14:20", host["B13"]);
+            Assert.Contains("requestNo2=123456789012&requestNo1=000000000000", Host.Requests());
         }
     }
 
@@ -80,10 +134,11 @@ public class TrackingTests
     public void Daiichi_SendsARepeatedNumberOnceAndWritesEveryCellOfIt()
     {
         Host.Fresh();
-        using (var host = new Host("番号|5001234567|5001234567", "A2:A3"))
+        using (var host = new Host("番号|5001234567|5001234567|1234567", "A2:A4"))
         {
             host.Click("第一貨物");
-            Assert.Equal("GET /daiichi KEY1=5001234567", Host.Requests());
+            Assert.Equal("GET /daiichi KEY1=5001234567&KEY3=1234567", Host.Requests());
+            Assert.Equal(NotFound + ",", host["C4"]);
             Assert.Equal("配達完了,", host["C2"]);
             Assert.Equal("配達完了,", host["C3"]);
         }

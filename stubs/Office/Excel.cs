@@ -127,8 +127,9 @@ namespace Microsoft.Office.Interop.Excel
         public Application Application => sheet.Application;
         public int Row => First.R1;
         public int Column => First.C1;
-        public Range Rows => new Range(sheet, areas, 'r');
-        public Range Columns => new Range(sheet, areas, 'k');
+        // As in Excel, Rows and Columns of a range with several areas cover only its first area.
+        public Range Rows => new Range(sheet, new[] { First }, 'r');
+        public Range Columns => new Range(sheet, new[] { First }, 'k');
         public Range Cells => new Range(sheet, areas);
         public Range EntireColumn => new Range(sheet, areas.Select(a => new Area(1, a.C1, Worksheet.MaxRow, a.C2)).ToArray());
         public List<Range> Areas => areas.Select(a => new Range(sheet, new[] { a })).ToList();

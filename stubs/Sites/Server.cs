@@ -60,7 +60,7 @@ public class SitesServer
             case "askul": page = "<table>" + Pages("askul", "toiNo", form, Row) + "</table>"; break;
             case "ver.txt": page = File.ReadAllText(Path.Combine(folder, "ver.txt")); break;
             case "license": page = "NG"; break;
-            case "watch": page = "サンプル動画 " + form["v"] + " - YouTube"; break;
+            case "watch": page = "<html><head><title>サンプル動画 " + form["v"] + " - YouTube</title></head><body>動画</body></html>"; break;
             case "summary": page = "<html>\n<a href=\"/summaries?lang=ja&id=" + form["id"] + "&size=l alt=summary img>サンプル要約 " + form["id"] + "\n</html>"; break;
             case "vi":
             case "summaries": Send(context, BlankPng(), "image/png"); return;
@@ -110,7 +110,7 @@ public class SitesServer
 
     private static string JapanPost(string no, string[][] h) => h.Length == 0
         ? "<tr><td>" + no + "</td><td>" + NotFound + "</td></tr>"
-        : "<tr><td>" + Hyphen(no) + "</td><td>ゆうパック</td><td>" + h.Last()[2] + "</td><td>" + h.Last()[3] + "</td><td>" + h.Last()[4] + "</td></tr>";
+        : "<tr><td>" + Hyphen(no) + "</td><td>ゆうパック</td><td>" + h.Last()[2].Replace(" ", "<br>\n") + "</td><td>" + h.Last()[3] + "</td><td>" + h.Last()[4] + "</td></tr>";
 
     private static string Daiichi(string no, string[][] h) =>
         "<div><span>お問合せ番号</span><span>" + (h.LastOrDefault()?[3] ?? NotFound) + "</span></div><div><table class=\"tblChase\"><tr><td>" + no + "</td></tr>"
