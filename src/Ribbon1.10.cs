@@ -64,7 +64,7 @@ namespace ExcelAddInIkkatsu
                 // This query is lazy. The Take(15) calls below and the ToList call later decide
                 // how many rows are actually read. Rows are taken area by area, as Rows of a
                 // range with several areas gives only the first area's rows.
-                var SelShipNoList = controlRange.Areas.Cast<Range>().SelectMany(a => a.Rows.Cast<Microsoft.Office.Interop.Excel.Range>())
+                var SelShipNoList = controlRange.Areas.Cast<Microsoft.Office.Interop.Excel.Range>().SelectMany(a => a.Rows.Cast<Microsoft.Office.Interop.Excel.Range>())
                     .Where((Microsoft.Office.Interop.Excel.Range y) => (y.Value2 != null))
                     .Select((y) => new { No = y.Value2.ToString(), Row = y });
 
