@@ -136,7 +136,7 @@ namespace ExcelAddInIkkatsu
 
         }
 
-        private void エラーって言われるからTryCatchで囲んでてもだめ(object sender, RibbonControlEventArgs e)
+        private void SummaryImageButton_Click(object sender, RibbonControlEventArgs e)
         {
 
         try

@@ -284,7 +284,7 @@ namespace ExcelAddInIkkatsu
             this.SummaryImageButton.Label = "要約画像取得";
             this.SummaryImageButton.Name = "SummaryImageButton";
             this.SummaryImageButton.SuperTip = "アクティブセルのコメントのページから要約画像を取得します";
-            this.SummaryImageButton.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.エラーって言われるからTryCatchで囲んでてもだめ);
+            this.SummaryImageButton.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.SummaryImageButton_Click);
             // 
             // BtnSelection
             // 
