@@ -467,8 +467,8 @@ namespace ExcelAddInIkkatsu
         {
             // The form is shown modally, so the license log entry is written only after the form
             // has been closed.
-            var hoge = new Form1();
-            hoge.ShowDialog();
+            var form = new Form1();
+            form.ShowDialog();
             c.setLog("btn_license", "");
         }
 
@@ -526,7 +526,7 @@ namespace ExcelAddInIkkatsu
                     // server file's surrounding spaces and newline were trimmed when it was read.
                     if (LastVer == MyVer)
                     {
-                        DialogResult YesNoGoPage = MessageBox.Show("ご利用のツールは最新バージョンです！", "確認", MessageBoxButtons.OK);
+                        MessageBox.Show("ご利用のツールは最新バージョンです！", "確認", MessageBoxButtons.OK);
                     }
                     else
                     {
