@@ -27,9 +27,9 @@ namespace ExcelAddInIkkatsu
                 // 選択セル情報取得
                 var activeCell = Globals.ThisAddIn.Application.ActiveCell;
                 // コメント文と取得URL
-                var b = @activeCell.Comment.Text();
+                var commentText = activeCell.Comment.Text();
 
-                string[] coment_head = b.Split(new char[] { '\n' });
+                string[] coment_head = commentText.Split(new char[] { '\n' });
                 string[] url = coment_head[0].Split(new char[] { ')' });
                 // タイトル　取得タイミングの都合上、まとめて取得してからを前に移動
                 var title = coment_head[1];
@@ -46,19 +46,19 @@ namespace ExcelAddInIkkatsu
                     using (HttpClient hc = new HttpClient())
                     {
                         // 非同期メソッド→同期メソッドへ
-                        var res = new AngleSharp.Html.Parser.HtmlParser().ParseDocument(hc.GetAsync(url[1]).Result.Content.ReadAsStringAsync().Result).Title;
+                        var pageTitle = new AngleSharp.Html.Parser.HtmlParser().ParseDocument(hc.GetAsync(url[1]).Result.Content.ReadAsStringAsync().Result).Title;
                         // 余計な要素からタイトル情報を除去する
-                        res = res.Replace(" - YouTube", "");
-                        coment_head[1] = res;
+                        pageTitle = pageTitle.Replace(" - YouTube", "");
+                        coment_head[1] = pageTitle;
 
                         // サムネ用処理スタート
                         // URLから動画IDを抜き出す
-                        var ids = @url[1].Split(new char[] { '&' });
+                        var queryParts = url[1].Split(new char[] { '&' });
                         // The video ID is the text after "v=" up to the first '&', e.g.
                         // "watch?v=abc&t=5" gives "abc".
-                        var ide = Settings1.Default.ThumbnailUrl + @ids[0].Substring(ids[0].IndexOf("v=") + 2) + "/maxresdefault.jpg";
+                        var thumbnailUrl = Settings1.Default.ThumbnailUrl + queryParts[0].Substring(queryParts[0].IndexOf("v=") + 2) + "/maxresdefault.jpg";
                         // サムネをセル内に挿入する
-                        var thumbnail = Image.FromStream(new WebClient().OpenRead(ide));
+                        var thumbnail = Image.FromStream(new WebClient().OpenRead(thumbnailUrl));
                         Clipboard.SetImage(thumbnail);
                         // サムネイル挿入（クリップボードの画像は文字にならないので、画像をBase64にする）
                         var base64 = Convert.ToBase64String((byte[])new ImageConverter().ConvertTo(thumbnail, typeof(byte[])));
@@ -97,7 +97,7 @@ namespace ExcelAddInIkkatsu
                 var adr = uri_cell[0] + "?" + uri_cell[1];
                 // Adrを行き先に、g1セルの内容を表示文字列にしてハイパーリンクを挿入する
 
-                var link = activeCell.Hyperlinks.Add(activeCell, adr, System.Reflection.Missing.Value, System.Reflection.Missing.Value, title);
+                activeCell.Hyperlinks.Add(activeCell, adr, System.Reflection.Missing.Value, System.Reflection.Missing.Value, title);
 
             
                 // The first excerpt slot defaults to "抜粋" when the comment has fewer than seven
@@ -144,19 +144,19 @@ namespace ExcelAddInIkkatsu
     // 選択セル情報取得
     var activeCell = Globals.ThisAddIn.Application.ActiveCell;
 
-            var work_list_claxon = new List<Color> { Color.LightPink, Color.LightGreen, Color.LightYellow
+            var work_list_colors = new List<Color> { Color.LightPink, Color.LightGreen, Color.LightYellow
         , Color.LightBlue, Color.OrangeRed, Color.NavajoWhite, Color.Orange, Color.MediumPurple, Color.LightGoldenrodYellow, Color.PaleVioletRed };
             // A new Random per click, so the cell colour and the S3 colour are independent picks
             // from the same ten colours.
             Random random = new Random();
-            int index = random.Next(work_list_claxon.Count);
-            activeCell.Interior.Color = ColorTranslator.ToOle(work_list_claxon[index]);
+            int index = random.Next(work_list_colors.Count);
+            activeCell.Interior.Color = ColorTranslator.ToOle(work_list_colors[index]);
 
 
     // コメント文と取得URL
-    var b = @activeCell.Comment.Text();
+    var commentText = activeCell.Comment.Text();
 
-    string[] coment_head = b.Split(new char[] { '\n' });
+    string[] coment_head = commentText.Split(new char[] { '\n' });
     string[] url = coment_head[0].Split(new char[] { ')' });
     // getAsync  >  getAsync() -> GetAwaiter() -> GetResult()
     var client = new HttpClient();
@@ -226,7 +226,7 @@ namespace ExcelAddInIkkatsu
     var title = 要素6[1];
     // Adrを行き先に、g1セルの内容を表示文字列にしてハイパーリンクを挿入する
 
-    var link = activeCell.Hyperlinks.Add(activeCell, adr, System.Reflection.Missing.Value, System.Reflection.Missing.Value, title);
+    activeCell.Hyperlinks.Add(activeCell, adr, System.Reflection.Missing.Value, System.Reflection.Missing.Value, title);
 
     var descript = new string[] { "抜粋", "", "", "" };
     for (var i = 0; i < descript.Length; i++)
@@ -252,8 +252,8 @@ namespace ExcelAddInIkkatsu
 
     //プロパティ
     Globals.ThisAddIn.Application.get_Range("S3").set_Value(System.Reflection.Missing.Value, "一括取得可能");
-    int index2 = random.Next(work_list_claxon.Count);
-    Globals.ThisAddIn.Application.get_Range("S3").Interior.Color = ColorTranslator.ToOle(work_list_claxon[index2]);
+    int index2 = random.Next(work_list_colors.Count);
+    Globals.ThisAddIn.Application.get_Range("S3").Interior.Color = ColorTranslator.ToOle(work_list_colors[index2]);
     }
     catch(Exception ex)
     {
@@ -276,11 +276,11 @@ namespace ExcelAddInIkkatsu
                 id = id.Trim();
                 // After stripping non-digits, longer strings keep their first 11 digits and
                 // shorter ones become empty, e.g. "ＮＯ：１２３４５６７８９０１２" gives "12345678901".
-                if (id.ToString().Length > 11)
+                if (id.Length > 11)
                 {
                     id = id.Substring(0, 11);
                 }
-                else if (id.ToString().Length < 11)
+                else if (id.Length < 11)
                 {
                     //１１文字以外 条件と一致しない場合空白にする
                     id = "";
