@@ -23,26 +23,26 @@ namespace ExcelAddInIkkatsu
                 Microsoft.Office.Interop.Excel.Range range = Globals.ThisAddIn.Application.Selection;
                 int UseRows = sh.UsedRange.Rows.Count;
                 int UseOffset = sh.UsedRange.Row - 1;
-                string range1 = range.Address[Type.Missing, Type.Missing, XlReferenceStyle.xlA1, Type.Missing, Type.Missing];
-                string range2 = range.EntireColumn.Address[Type.Missing, Type.Missing, XlReferenceStyle.xlA1, Type.Missing, Type.Missing];
+                string selectedAddress = range.Address[Type.Missing, Type.Missing, XlReferenceStyle.xlA1, Type.Missing, Type.Missing];
+                string columnAddress = range.EntireColumn.Address[Type.Missing, Type.Missing, XlReferenceStyle.xlA1, Type.Missing, Type.Missing];
                 // A whole-column selection is first cut down to the sheet's used rows, so millions
                 // of empty cells are not scanned. Resizing from row 1 needs the used rows plus the
                 // blank rows above them. For example, a used range of B3:B12 gives 10 rows plus an
                 // offset of 2, so 12 rows.
-                if (range1 == range2)
+                if (selectedAddress == columnAddress)
                 {
                     // Separate column blocks are resized one by one and joined back into one
                     // comma-separated address. Resizing the multi-area range as a whole would only
                     // cover its first area.
                     if (range.Areas.Count > 1)  // 2023.3.31 複数離れた列選択の場合の判定を追加
                     {
-                        var rangeArr = new List<string>();
+                        var areaAddresses = new List<string>();
                         foreach (Microsoft.Office.Interop.Excel.Range rg in range.Areas)
                         {
-                            rangeArr.Add(rg.Resize[UseRows + UseOffset, Type.Missing].Address[Type.Missing, Type.Missing, XlReferenceStyle.xlA1, Type.Missing, Type.Missing]);
+                            areaAddresses.Add(rg.Resize[UseRows + UseOffset, Type.Missing].Address[Type.Missing, Type.Missing, XlReferenceStyle.xlA1, Type.Missing, Type.Missing]);
                         }
-                        string setStr = String.Join(",", rangeArr);
-                        range = sh.Range[setStr, Type.Missing];
+                        string joinedAddress = String.Join(",", areaAddresses);
+                        range = sh.Range[joinedAddress, Type.Missing];
                     }
                     else
                     {
@@ -171,12 +171,11 @@ namespace ExcelAddInIkkatsu
                             HtmlParser parser = new HtmlParser();
                             var document = await parser.ParseDocumentAsync(html);
                             // .tblChase要素を全取得して、追跡結果を配列に格納
-                            var tableHTML = document.QuerySelectorAll(".tblChase").Select(item =>
+                            var results = document.QuerySelectorAll(".tblChase").Select(item =>
                             {
                                 // The first cell of each result table holds the shipment number.
                                 // It is matched as text against the numbers read from the cells.
-                                var tr1td1 = item.QuerySelector("tr:nth-child(1) > td")?.TextContent.Trim();
-                                var shipNo = tr1td1;
+                                var shipNo = item.QuerySelector("tr:nth-child(1) > td")?.TextContent.Trim();
                                 // The inquiry text is the last span in the element just before the
                                 // table's parent.
                                 var toiawase = item.ParentElement.PreviousElementSibling.QuerySelector("span:last-child")?.TextContent.Trim();
@@ -186,7 +185,7 @@ namespace ExcelAddInIkkatsu
                                 var ten = item.QuerySelectorAll("td").LastOrDefault(td => td.TextContent.Contains("店"))?.TextContent.Trim();
                                 return new { n = shipNo, hiduke, toiawase, ten };
                             }).ToList();
-                            tableHTML.ForEach(tableItem =>
+                            results.ForEach(tableItem =>
                             {
                                 try
                                 {

@@ -27,9 +27,9 @@ namespace ExcelAddInIkkatsu
                 Microsoft.Office.Interop.Excel.Worksheet wsht = Globals.ThisAddIn.Application.ActiveSheet;
                 Microsoft.Office.Interop.Excel.Range rng = Globals.ThisAddIn.Application.Selection;
                 //リストの件数を使う
-                var rowlist = wsht.UsedRange.Rows.Count;
+                var rowcount = wsht.UsedRange.Rows.Count;
                 //アクティブシート上ですでに使っている範囲を取得
-                var uselist = wsht.UsedRange.Row - 1;
+                var rowoffset = wsht.UsedRange.Row - 1;
 
                 // A selection equal to its entire columns means whole columns were picked, so it
                 // is cut down to the used rows; otherwise every one of the sheet's rows would be
@@ -39,26 +39,26 @@ namespace ExcelAddInIkkatsu
                     //複数列を一つの範囲として選択している場合
                     if (rng.Areas.Count > 1)
                     {
-                        var rngarry = new List<string>();
+                        var areaAddresses = new List<string>();
 
                         //それぞれの範囲をオフセットしたものを取る
-                        foreach (Microsoft.Office.Interop.Excel.Range rnga in rng.Areas)
+                        foreach (Microsoft.Office.Interop.Excel.Range area in rng.Areas)
                         {
                             // Each area is resized separately because Resize on a multi-area range
                             // only applies to the first area.
-                            rngarry.Add(rnga.Resize[rowlist + uselist].Address);
+                            areaAddresses.Add(area.Resize[rowcount + rowoffset].Address);
                         }
 
                         //取り直す
-                        var rrrr = string.Join(",", rngarry);
+                        var joinedAddress = string.Join(",", areaAddresses);
 
                         // The areas are joined with commas and read back as one range; the rows
                         // below are then taken area by area.
-                        rng = wsht.Range[rrrr];
+                        rng = wsht.Range[joinedAddress];
                     }
                     else
                     {
-                        rng = rng.Resize[rowlist + uselist];
+                        rng = rng.Resize[rowcount + rowoffset];
                     }
 
                 }
@@ -110,7 +110,7 @@ namespace ExcelAddInIkkatsu
                     // Take is applied before ToList, so the cap counts selected cells with a
                     // value, before blank numbers and duplicates are removed.
                     selshiplist = selshiplist.Take(15);
-                    var checkssa = MessageBox.Show("無料版としてチェックします。\r\n\r\n" +
+                    MessageBox.Show("無料版としてチェックします。\r\n\r\n" +
                         "※チェック上限：1日15件" +
                         "", "確認",
                             MessageBoxButtons.OK);
@@ -118,7 +118,7 @@ namespace ExcelAddInIkkatsu
                 else if (this.c.CheckLicense() == "無料版期限切れ")
                 {
                     selshiplist = selshiplist.Take(15);
-                    var checkssa = MessageBox.Show("無料版としてチェックします。\r\n\r\n" +
+                    MessageBox.Show("無料版としてチェックします。\r\n\r\n" +
                         "（ライセンスキーの有効期限が終了しました。）\r\n\r\n" +
                         "※チェック上限：1日15件" +
                         "", "確認",
@@ -137,7 +137,7 @@ namespace ExcelAddInIkkatsu
                 if (SelShipNoList.Count == 0)
                 {
                     //変数が空っぽの場合
-                    var checkss = MessageBox.Show("対象の送り状NOが記載されたセルを選択してから\r\n" +
+                    MessageBox.Show("対象の送り状NOが記載されたセルを選択してから\r\n" +
                         "アドインのボタンをクリックしてください。" +
                     "", "確認",
                         MessageBoxButtons.OK);
@@ -173,7 +173,7 @@ namespace ExcelAddInIkkatsu
                     // hand control back to Excel; the finally block always turns it back on.
                     Globals.ThisAddIn.Application.Interactive = false;
                     // The status bar setting is saved so it can be put back once the run finishes.
-                    var cbsts = Globals.ThisAddIn.Application.DisplayStatusBar;
+                    var statusBarVisible = Globals.ThisAddIn.Application.DisplayStatusBar;
                     Globals.ThisAddIn.Application.DisplayStatusBar = true;
 
                     // One request per group of ten, e.g. 23 numbers give Math.Ceiling(2.3) = 3
@@ -229,8 +229,8 @@ namespace ExcelAddInIkkatsu
 
                         var html = await response.Content.ReadAsStringAsync();
 
-                        var context = new AngleSharp.Html.Parser.HtmlParser();
-                        IHtmlDocument document = await context.ParseDocumentAsync(html);
+                        var parser = new AngleSharp.Html.Parser.HtmlParser();
+                        IHtmlDocument document = await parser.ParseDocumentAsync(html);
                         var tableElementCollection = document.QuerySelectorAll("tr");
 
                         // Only rows with at least two cells are treated as results, which drops
@@ -276,9 +276,9 @@ namespace ExcelAddInIkkatsu
                             // A number that appears in several cells gets the same result written
                             // to each of them.
                             var addressArea = SelShipNoList.Where(ca => ca.No == item.No).Select(ca => new { ca.Address });
-                            addressArea.ToList().ForEach(aaa =>
+                            addressArea.ToList().ForEach(target =>
                             {
-                                var rngAddress = wsht.Range[aaa.Address];
+                                var rngAddress = wsht.Range[target.Address];
 
                                 // With no column configured, the target depends on the cell to the
                                 // left (none for the first column): if it is empty the result goes
@@ -426,7 +426,7 @@ namespace ExcelAddInIkkatsu
 
                         response = null;
                         html = null;
-                        context = null;
+                        parser = null;
                         document = null;
                         tableElementCollection = null;
                         resultdata = null;
@@ -439,7 +439,7 @@ namespace ExcelAddInIkkatsu
                     this.label1.Label = m.ToString() + " / " + SelShipNoList.Count.ToString() + " 完了";
 
                     Globals.ThisAddIn.Application.StatusBar = false;
-                    Globals.ThisAddIn.Application.DisplayStatusBar = cbsts;
+                    Globals.ThisAddIn.Application.DisplayStatusBar = statusBarVisible;
 
                     // The daily count is kept only when the last run was on the same calendar day;
                     // on any other day it starts again from this run's count.
@@ -464,7 +464,7 @@ namespace ExcelAddInIkkatsu
 
                     this.c.setLog("yupack:" + label1.Label, fullPath);
 
-                    var checkss = MessageBox.Show("完了しました！",
+                    MessageBox.Show("完了しました！",
                             "確認",
                             MessageBoxButtons.OK);
                 }

@@ -34,12 +34,12 @@ namespace ExcelAddInIkkatsu
 
                 var maxrow = activeSheet.UsedRange.Rows.Count;
                 var startrow = activeSheet.UsedRange.Row - 1;
-                var firstaddress = controlRange.Address;
+                var selectedAddress = controlRange.Address;
                 // If the selection's address equals its whole-column address, the user selected
                 // entire columns, so the lookup range is cut down to the used rows.
-                var nextaddress = controlRange.EntireColumn.Address; //列まるごと判定用
+                var columnAddress = controlRange.EntireColumn.Address; //列まるごと判定用
 
-                if (firstaddress == nextaddress)
+                if (selectedAddress == columnAddress)
                 {
                     if (controlRange.Areas.Count > 1)
                     {
@@ -65,8 +65,8 @@ namespace ExcelAddInIkkatsu
                 // how many rows are actually read. Rows are taken area by area, as Rows of a
                 // range with several areas gives only the first area's rows.
                 var SelShipNoList = controlRange.Areas.Cast<Microsoft.Office.Interop.Excel.Range>().SelectMany(a => a.Rows.Cast<Microsoft.Office.Interop.Excel.Range>())
-                    .Where((Microsoft.Office.Interop.Excel.Range y) => (y.Value2 != null))
-                    .Select((y) => new { No = y.Value2.ToString(), Row = y });
+                    .Where(y => y.Value2 != null)
+                    .Select(y => new { No = y.Value2.ToString(), Row = y });
 
                 //無料版の制限チェック
                 if (this.c.CheckLicense() == "無料版上限")
@@ -160,23 +160,22 @@ namespace ExcelAddInIkkatsu
                             }
                         }
 
-                        var authenticationContent = new FormUrlEncodedContent(values);
+                        var formContent = new FormUrlEncodedContent(values);
 
                         // Each batch is awaited before the next post starts, so only one request
                         // is in flight at a time.
-                        var response = await client.PostAsync(Settings1.Default.YamatoUrl, authenticationContent);
-                        var responseString = await response.Content.ReadAsStringAsync();
-                        var html = responseString;
+                        var response = await client.PostAsync(Settings1.Default.YamatoUrl, formContent);
+                        var html = await response.Content.ReadAsStringAsync();
                         var parser = new HtmlParser();
                         var document = await parser.ParseDocumentAsync(html);
-                        var ps = document.QuerySelectorAll(".parts-tracking-invoice-block")
+                        var results = document.QuerySelectorAll(".parts-tracking-invoice-block")
                             .Select(item =>
                             {
-                                var slip = item?.QuerySelector("h3.tracking-invoice-block-title")?.TextContent;
+                                var title = item?.QuerySelector("h3.tracking-invoice-block-title")?.TextContent;
                                 // The last 14 characters of the block title hold the number.
                                 // Removing hyphens and the full-width colon lets it match the cell
                                 // value.
-                                var number = slip.Substring(slip.Length - 14).Replace("-", "").Replace("：", "").Trim();
+                                var number = title.Substring(title.Length - 14).Replace("-", "").Replace("：", "").Trim();
                                 var date = item?.QuerySelector("li:last-child > div.date")?.TextContent;
                                 var status = item?.QuerySelector("h4.tracking-invoice-block-state-title")?.TextContent;
                                 var branch = item?.QuerySelector("li:last-child > div.name")?.TextContent;
@@ -217,7 +216,7 @@ namespace ExcelAddInIkkatsu
                                 return new { slip = number, date = date, status = status, branch = branch };
                             });
 
-                        ps.ToList().ForEach(item =>
+                        results.ToList().ForEach(item =>
                         {
                             // Only the first row holding this number is matched, so a repeated
                             // number in the selection gets a result in just one row.
@@ -237,13 +236,12 @@ namespace ExcelAddInIkkatsu
 
 
                         values = null;
-                        authenticationContent = null;
+                        formContent = null;
                         response = null;
-                        responseString = null;
                         html = null;
                         parser = null;
                         document = null;
-                        ps = null;
+                        results = null;
 
                     }
                     Globals.ThisAddIn.Application.Interactive = true;
