@@ -530,7 +530,7 @@ namespace ExcelAddInIkkatsu
                     }
                     else
                     {
-                        DialogResult YesNoUpdate = MessageBox.Show("最新バージョン:" + LastVer.ToString() + " がダウンロードできます。\r\nダウンロードページを今すぐ表示しますか？", "確認", MessageBoxButtons.YesNo);
+                        DialogResult YesNoUpdate = MessageBox.Show("最新バージョン:" + LastVer + " がダウンロードできます。\r\nダウンロードページを今すぐ表示しますか？", "確認", MessageBoxButtons.YesNo);
                         if (YesNoUpdate == DialogResult.Yes)
                         {
                             OpenPage("https://tracker-tools.example/ikkatsu/download/");
